@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using GTA;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Starts the script host with both mods loaded, as the console host does, and keeps what it prints.</summary>
+    class Play
+    {
+        readonly StringWriter output = new StringWriter();
+        public readonly ScriptHost Host;
+
+        public Play()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            Host = new ScriptHost(output);
+            Host.Load(typeof(cleaner.main).Assembly);
+            Host.Load(typeof(SpeedRadar.SpeedRadar).Assembly);
+        }
+
+        public T Script<T>() => Host.Scripts.OfType<T>().Single();
+
+        /// <summary>Runs the commands and returns what they printed.</summary>
+        public string Run(params string[] commands)
+        {
+            output.GetStringBuilder().Clear();
+            foreach (string command in commands)
+                Host.Run(command);
+            return output.ToString();
+        }
+    }
+}
