@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GTA;
+using GTA.Math;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,13 +25,16 @@ namespace Tests
 
         public T Script<T>() => Host.Scripts.OfType<T>().Single();
 
-        /// <summary>Runs the commands and returns what they printed.</summary>
+        public string Goto(Vector3 position) => Run(FormattableString.Invariant($"goto {position.X:R} {position.Y:R} {position.Z:R}"));
+
+        /// <summary>Runs the commands and returns what was printed since the last run.</summary>
         public string Run(params string[] commands)
         {
-            output.GetStringBuilder().Clear();
             foreach (string command in commands)
                 Host.Run(command);
-            return output.ToString();
+            string printed = output.ToString();
+            output.GetStringBuilder().Clear();
+            return printed;
         }
     }
 }
