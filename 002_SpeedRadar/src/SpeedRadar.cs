@@ -63,7 +63,7 @@ namespace SpeedRadar
 
                 if (player.IsInRangeOf(r.Position, 2f))
                 {
-                    Function.Call(Hash.DRAW_MARKER, 0, r.Position.X, r.Position.Y, 0f, 0f, 0f, 0f, 0f, 0f, 0.5f, 0.5f, 0.5f, 200, 150, 10, 200, true, false, 2, false, false, false);
+                    Function.Call(Hash.DRAW_MARKER, 0, r.Position.X, r.Position.Y, r.Position.Z, 0f, 0f, 0f, 0f, 0f, 0.5f, 0.5f, 0.5f, 200, 150, 10, 200, true, false, 2, false, false, false);
 
                     // Near a radar the placement menu is forced shut, so only one menu takes keys
                     // at a time.

@@ -27,9 +27,11 @@ namespace SpeedRadar
             MenuItems.Add(item);
         }
 
+        /// <summary>Removes every item; the selection starts again at the top.</summary>
         public void Clear()
         {
             MenuItems.Clear();
+            CurrentSelection = 0;
         }
 
         public void Draw()
