@@ -1,6 +1,5 @@
 // Stand-in of the game's entities as the script host shows them (the game is not here): only what
 // the mods call, with no physics, animation or AI.
-using System;
 using System.Collections.Generic;
 using GTA.Math;
 
