@@ -79,10 +79,6 @@ namespace GTA.Native
                 arguments[4].Value = 0.5f - ((float)arguments[1].Value - player.Y) / 200;
                 result = true;
             }
-            else if (hash == Hash._SET_NOTIFICATION_MESSAGE)
-            {
-                result = 0;
-            }
             string name = Enum.IsDefined(typeof(Hash), hash) ? hash.ToString() : "0x" + ((ulong)hash).ToString("X");
             string line = "native " + name + "(" + string.Join(", ", arguments.Select(a => a.ToString())) + ")";
             // Natives that a script calls every frame to draw belong to the frame's drawings.
@@ -101,6 +97,7 @@ namespace GTA.Native
             else if (hash == Hash._SET_NOTIFICATION_MESSAGE)
             {
                 ScriptHost.Print("notification: " + arguments[4].Value + " | " + arguments[5].Value + " | " + textComponent);
+                result = 0;
             }
             return (T)result;
         }
