@@ -173,6 +173,11 @@ namespace Tests
             Assert.Equal(0, Game.Player.Money);
             Assert.Contains("RE: New Order | Money transferred.", play.Goto(Job.deadVictimPos + new Vector3(76, 0, 0)));
             Assert.Equal(5000, Game.Player.Money);
+
+            // The next call starts with no work done: when it times out, escaping pays nothing.
+            play.Run("key E", "wait 200000");
+            Assert.Contains("We expected professionalism.", play.Goto(Job.crimeAreaPos + new Vector3(101, 0, 0)));
+            Assert.Equal(5000, Game.Player.Money);
         }
 
         [Fact]

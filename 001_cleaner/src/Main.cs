@@ -212,10 +212,10 @@ namespace cleaner
 
                         Game.Player.Character.Money += 5000;
 
-                        // worked is left set here, unlike the failure paths, which clear it.
                         onCall = false;
                         cleanedBlood = false;
                         counting = false;
+                        worked = false;
 
                         UI.ShowSubtitle("");
                     }
