@@ -90,27 +90,29 @@ namespace cleaner
             carMenu.OnItemSelect += ItemSelectHandler;
 
             // parse cleaner.xml
-            Xml.XmlReader reader = Xml.XmlReader.Create("scripts\\cleaner.xml");
-            // At least one "item" and one "pos" entry must be present, because later code picks
-            // random indices from both lists and an empty list makes that indexing throw.
-            while (reader.Read())
+            using (Xml.XmlReader reader = Xml.XmlReader.Create("scripts\\cleaner.xml"))
             {
-                if (reader.NodeType == Xml.XmlNodeType.Element)
+                // At least one "item" and one "pos" entry must be present, because later code picks
+                // random indices from both lists and an empty list makes that indexing throw.
+                while (reader.Read())
                 {
-                    if (reader.Name == "item")
+                    if (reader.NodeType == Xml.XmlNodeType.Element)
                     {
-                        // ReadElementContentAsString moves the reader past the element, so the
-                        // next Read continues with the following node.
-                        evidence.Add(reader.ReadElementContentAsString());
-                    }
-                    else if (reader.Name == "pos")
-                    {
-                        if (reader.HasAttributes)
+                        if (reader.Name == "item")
                         {
-                            // InvariantCulture keeps '.' as the decimal separator on any system
-                            // locale. A "pos" element needs x, y and z attributes, or float.Parse
-                            // fails.
-                            crimeScenes.Add(new Vector3(float.Parse(reader.GetAttribute("x"), System.Globalization.CultureInfo.InvariantCulture), float.Parse(reader.GetAttribute("y"), System.Globalization.CultureInfo.InvariantCulture), float.Parse(reader.GetAttribute("z"), System.Globalization.CultureInfo.InvariantCulture)));
+                            // ReadElementContentAsString moves the reader past the element, so the
+                            // next Read continues with the following node.
+                            evidence.Add(reader.ReadElementContentAsString());
+                        }
+                        else if (reader.Name == "pos")
+                        {
+                            if (reader.HasAttributes)
+                            {
+                                // InvariantCulture keeps '.' as the decimal separator on any system
+                                // locale. A "pos" element needs x, y and z attributes, or float.Parse
+                                // fails.
+                                crimeScenes.Add(new Vector3(float.Parse(reader.GetAttribute("x"), System.Globalization.CultureInfo.InvariantCulture), float.Parse(reader.GetAttribute("y"), System.Globalization.CultureInfo.InvariantCulture), float.Parse(reader.GetAttribute("z"), System.Globalization.CultureInfo.InvariantCulture)));
+                            }
                         }
                     }
                 }
@@ -210,7 +212,7 @@ namespace cleaner
                     {
                         SMS("CHAR_BLANK_ENTRY", "2135550123", "RE: New Order", "Money transferred.");
 
-                        Game.Player.Character.Money += 5000;
+                        Game.Player.Money += 5000;
 
                         onCall = false;
                         cleanedBlood = false;

@@ -46,11 +46,8 @@ namespace GTA
         public Ped Character { get; }
         public int WantedLevel { get; set; }
 
-        public int Money
-        {
-            get => Character.Money;
-            set => Character.Money = value;
-        }
+        /// <summary>The player's account; the character's Money is the cash he carries.</summary>
+        public int Money { get; set; }
     }
 
     public static class World
