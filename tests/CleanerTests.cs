@@ -54,6 +54,15 @@ namespace Tests
             return play.Run("key E");
         }
 
+        /// <summary>The next call starts with no work done: when it times out, escaping pays nothing.</summary>
+        void NextCallWithNoWorkPaysNothing()
+        {
+            int money = Game.Player.Money;
+            play.Run("key E", "wait 200000");
+            Assert.Contains("We expected professionalism.", play.Goto(Job.crimeAreaPos + new Vector3(101, 0, 0)));
+            Assert.Equal(money, Game.Player.Money);
+        }
+
         [Fact]
         public void LoadNotifiesAndPutsTheDepotBlip()
         {
@@ -173,11 +182,7 @@ namespace Tests
             Assert.Equal(0, Game.Player.Money);
             Assert.Contains("RE: New Order | Money transferred.", play.Goto(Job.deadVictimPos + new Vector3(76, 0, 0)));
             Assert.Equal(5000, Game.Player.Money);
-
-            // The next call starts with no work done: when it times out, escaping pays nothing.
-            play.Run("key E", "wait 200000");
-            Assert.Contains("We expected professionalism.", play.Goto(Job.crimeAreaPos + new Vector3(101, 0, 0)));
-            Assert.Equal(5000, Game.Player.Money);
+            NextCallWithNoWorkPaysNothing();
         }
 
         [Fact]
@@ -196,9 +201,7 @@ namespace Tests
             Assert.False(Job.onCall);
 
             Game.Player.WantedLevel = 0;
-            play.Run("key E", "wait 200000");
-            Assert.Contains("We expected professionalism.", play.Goto(Job.crimeAreaPos + new Vector3(101, 0, 0)));
-            Assert.Equal(2500, Game.Player.Money);
+            NextCallWithNoWorkPaysNothing();
         }
 
         [Fact]

@@ -123,7 +123,6 @@ namespace GTA
         {
         }
 
-        public int Money { get; set; }
         public Tasks Task { get; } = new Tasks();
         public WeaponCollection Weapons { get; } = new WeaponCollection();
 

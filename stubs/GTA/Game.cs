@@ -46,7 +46,7 @@ namespace GTA
         public Ped Character { get; }
         public int WantedLevel { get; set; }
 
-        /// <summary>The player's account; the character's Money is the cash he carries.</summary>
+        /// <summary>The player's account.</summary>
         public int Money { get; set; }
     }
 
