@@ -250,9 +250,9 @@ namespace cleaner
 
                         // Each model is drawn independently, so the same evidence model can appear
                         // more than once.
-                        propArray[0] = evidence1 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), new Vector3(0.0f, 0.0f, 0.0f), true, true);
-                        propArray[1] = evidence2 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), new Vector3(0.0f, 0.0f, 0.0f), true, true);
-                        propArray[2] = evidence3 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), new Vector3(0.0f, 0.0f, 0.0f), true, true);
+                        propArray[0] = evidence1 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), Vector3.Zero, true, true);
+                        propArray[1] = evidence2 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), Vector3.Zero, true, true);
+                        propArray[2] = evidence3 = World.CreateProp(evidence[rand.Next(evidence.Count)], deadVictimPos.Around(2.5f), Vector3.Zero, true, true);
 
                         foreach(Prop prop in propArray)
                         {
@@ -349,7 +349,7 @@ namespace cleaner
                 // checks if the player has the ability to call for work
                 if (companyCar != null)
                 {
-                    if (onCall == false && Game.Player.Character.IsInVehicle(companyCar) && Game.Player.WantedLevel == 0 && onCall == false)
+                    if (onCall == false && Game.Player.Character.IsInVehicle(companyCar) && Game.Player.WantedLevel == 0)
                     {
                         UI.ShowHelpMessage("Press ~INPUT_CONTEXT~ to source work.");
                     }
@@ -471,8 +471,7 @@ namespace cleaner
                 onCall = true;
 
                 // Random.Next(n) returns 0..n-1, so every listed scene can be picked.
-                int r = rand.Next(crimeScenes.Count);
-                crimeAreaPos = crimeScenes[r];
+                crimeAreaPos = crimeScenes[rand.Next(crimeScenes.Count)];
                 crimeAreaBlip = World.CreateBlip(crimeAreaPos);
                 crimeAreaBlip.ShowRoute = true;
                 crimeAreaBlip.Name = "Crime Scene";
@@ -483,7 +482,7 @@ namespace cleaner
                 counting = true;
 
                 // Integer division truncates the displayed minutes: a 150000 ms lead shows as 2.
-                SMS("CHAR_BLANK_ENTRY", "2135550123", "New Order", World.GetStreetName(new Vector2(crimeAreaPos.X, crimeAreaPos.Y)) + ". You got a " + Convert.ToInt32((initTime - Game.GameTime) / 1000 / 60).ToString() + " minute lead.");
+                SMS("CHAR_BLANK_ENTRY", "2135550123", "New Order", World.GetStreetName(new Vector2(crimeAreaPos.X, crimeAreaPos.Y)) + ". You got a " + ((initTime - Game.GameTime) / 1000 / 60).ToString() + " minute lead.");
 
                 // creates the killer and the victim
                 victim = World.CreateRandomPed(crimeAreaPos);
@@ -627,7 +626,7 @@ namespace cleaner
             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "Menu_Accept", "Phone_SoundSet_Default");
             Function.Call(Hash._SET_NOTIFICATION_TEXT_ENTRY, "STRING");
             Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, message);
-            int notificationID = Function.Call<int>(Hash._SET_NOTIFICATION_MESSAGE, picture, picture, true, 1, author, title);
+            Function.Call<int>(Hash._SET_NOTIFICATION_MESSAGE, picture, picture, true, 1, author, title);
         }
 
         /// <summary>
@@ -723,7 +722,7 @@ namespace cleaner
         /// </summary>
         public void clearModItems(bool blip, bool victimBool, bool killerBool, bool bodybagBool, bool companyCarBool, bool mopBool, bool allEvidence)
         {
-            if (crimeAreaBlip != null & blip == true)
+            if (crimeAreaBlip != null && blip == true)
             {
                 crimeAreaBlip.Remove();
             }
