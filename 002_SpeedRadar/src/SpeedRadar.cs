@@ -34,14 +34,14 @@ namespace SpeedRadar
             _lengthSystem = new UiMenuListItem("System", 0, new List<object>() { "Metric", "Imperial" });
             radarMenu.AddItem(_lengthSystem);
 
-            List<object> mph = new List<object>();
+            List<object> speeds = new List<object>();
             for (int i = 0; i <= 400; i++)
             {
-                mph.Add(i.ToString());
+                speeds.Add(i.ToString());
             }
             // Speed entries are the strings 0 to 400, so an entry's index equals its speed; the
             // warning starts at index 60.
-            radarMenu.AddItem(new UiMenuListItem("Speed Warning", 0, mph, 60));
+            radarMenu.AddItem(new UiMenuListItem("Speed Warning", 0, speeds, 60));
             radarMenu.AddItem(new UIMenuItem("Remove This Radar"));
         }
 
@@ -165,8 +165,7 @@ namespace SpeedRadar
             {
                 if (radarMenu.CurrentSelection == 1)
                 {
-                    var index = radarMenu.MenuItems[1].Index;
-                    radarMenu.MenuItems[1].Index = index - 1;
+                    radarMenu.MenuItems[1].Index--;
                     // The list index is cast straight to the enum, so the order Metric, Imperial
                     // must match the enum's values.
                     _currentRadar.System = (Radar.MeasurementSystem) radarMenu.MenuItems[1].Index;
@@ -175,10 +174,9 @@ namespace SpeedRadar
                 //change speed by one
                 if (radarMenu.CurrentSelection == 2)
                 {
-                    var index = radarMenu.MenuItems[2].Index;
-                    radarMenu.MenuItems[2].Index = index - 1;
+                    radarMenu.MenuItems[2].Index--;
                     // Because index equals speed, the index is used directly as the warning speed.
-                    _currentRadar.speedWarn = (int)radarMenu.MenuItems[2].Index;
+                    _currentRadar.speedWarn = radarMenu.MenuItems[2].Index;
 
                 }
             }
@@ -187,17 +185,15 @@ namespace SpeedRadar
             {
                 if (radarMenu.CurrentSelection == 1)
                 {
-                    var index = radarMenu.MenuItems[1].Index;
-                    radarMenu.MenuItems[1].Index = index + 1;
+                    radarMenu.MenuItems[1].Index++;
                     _currentRadar.System = (Radar.MeasurementSystem)radarMenu.MenuItems[1].Index;
                 }
 
                 //change speed by one
                 if (radarMenu.CurrentSelection == 2)
                 {
-                    var index = radarMenu.MenuItems[2].Index;
-                    radarMenu.MenuItems[2].Index = index + 1;
-                    _currentRadar.speedWarn = (int)radarMenu.MenuItems[2].Index;
+                    radarMenu.MenuItems[2].Index++;
+                    _currentRadar.speedWarn = radarMenu.MenuItems[2].Index;
 
                 }
             }
@@ -214,12 +210,12 @@ namespace SpeedRadar
             _lengthSystem = new UiMenuListItem("System", 0, new List<object>() { "Metric", "Imperial" }, (int) radarInfo.System);
             radarMenu.AddItem(_lengthSystem);
 
-            List<object> mph = new List<object>();
+            List<object> speeds = new List<object>();
             for (int i = 0; i <= 400; i++)
             {
-                mph.Add(i.ToString());
+                speeds.Add(i.ToString());
             }
-            radarMenu.AddItem(new UiMenuListItem("Speed Warning", 0, mph, radarInfo.speedWarn));
+            radarMenu.AddItem(new UiMenuListItem("Speed Warning", 0, speeds, radarInfo.speedWarn));
 
             radarMenu.AddItem(new UIMenuItem("Remove This Radar"));
         }
